@@ -5,6 +5,35 @@ using System.IO;
 
 namespace Dal.bi
 {
+    public static class Login
+    {
+        /// <summary>
+        /// 账号密码登录, 成功后保存 Cookie
+        /// </summary>
+        /// <returns>服务器返回的消息</returns>
+        public static string LoginBilibili(string Username, string Password, string Code)
+        {
+            try
+            {
+                string json = Common.NewC.POST_HTTP(Common.PublicConfig.HttpProt + "/x/passport-login/web/login", "username=" + Uri.EscapeDataString(Username)
+                    + "&password=" + Uri.EscapeDataString(Password) + "&captcha=" + Uri.EscapeDataString(Code), "", false);
+                Dictionary<string, object> result = Common.JsonToDictionary.JSONToObject<Dictionary<string, object>>(json);
+                if (result["code"].ToString() == "0")
+                {
+                    string url = ((Dictionary<string, object>)result["data"])["url"].ToString();
+                    Common.PublicConfig.BilibiliCookie = Common.NewC.GetString(url, "?", "&gourl", false, 0).Replace("&", "; ");
+                    Common.NewC.CheckDownloadDir(Common.PublicConfig.BilibiliCookieFilePath);
+                    File.WriteAllText(Common.PublicConfig.BilibiliCookieFilePath, Common.Aes.Encrypt_AES(Common.PublicConfig.BilibiliCookie));
+                }
+                return result["message"].ToString();
+            }
+            catch
+            {
+                return "登录失败";
+            }
+        }
+    }
+
     public class User
     {
         /// <summary>

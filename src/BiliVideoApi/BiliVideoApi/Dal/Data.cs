@@ -16,8 +16,6 @@ namespace Dal
     using Mode;
     using Mode.Bilibili;
     using RestSharp;
-    using Gma.QrCodeNet.Encoding;
-    using Gma.QrCodeNet.Encoding.Windows.Render;
     #endregion
 
     /// <summary>
@@ -265,7 +263,7 @@ namespace Dal
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string GetResourceString(int Id)
         {
-            return StringResources.Strings.eKtBS1dl51(Id);
+            return StringResources.Strings.Get(Id);
         }
 
         /// <summary>

@@ -1,0 +1,8 @@
+namespace Mode
+{
+    public enum DownType
+    {
+        单P,
+        单P伪_新
+    }
+}
