@@ -34,6 +34,9 @@ namespace BiliServer
             Routes = new List<KeyValuePair<Regex, Func<HttpListenerContext, Match, string>>>();
             Route(@"^/api/Song/$", Song);
             Route(@"^/api/Doc/AddAction$", AddAction);
+            Route(@"^/x/view$", View);
+            Route(@"^/video/av(\d+)/$", VideoPage);
+            Route(@"^/ajax/member/GetInfo$", UpInfo);
         }
 
         private void Route(string pattern, Func<HttpListenerContext, Match, string> handler)
