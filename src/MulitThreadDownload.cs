@@ -86,6 +86,7 @@ namespace Dal {
                 }
             } catch {
             } finally {
+                isPause = true;
                 isExit = true;
             }
         }
@@ -103,6 +104,7 @@ namespace Dal {
                 try{
                     Thread.Sleep(1000);
                     this.stopTime = 0;
+                    PublicVar.DownLength = 0;
                 }catch{}
             }
         }

@@ -41,6 +41,19 @@ namespace BackEnd.Tests
         }
 
         /// <summary>
+        /// Writes a media file that the stand-in serves under /media/name; returns its bytes.
+        /// </summary>
+        public byte[] AddMedia(string name, int size)
+        {
+            byte[] data = new byte[size];
+            new Random(size).NextBytes(data);
+            Directory.CreateDirectory(Folder);
+            File.WriteAllBytes(Path.Combine(Folder, name), data);
+            Catalogue.Media[name] = Path.Combine(Folder, name);
+            return data;
+        }
+
+        /// <summary>
         /// Waits until the condition holds, at most a few seconds.
         /// </summary>
         public static bool WaitFor(Func<bool> condition, int seconds = 10)

@@ -70,6 +70,8 @@ namespace BiliServer
         /// <summary>Request kinds that serve this part (default, android, html5, bak); empty: all.</summary>
         public List<string> Kinds = new List<string>();
         public List<int> Qualities = new List<int> { 80, 64, 32 };
+        /// <summary>Duration in ms.</summary>
+        public long Length;
         /// <summary>Audio link that the app server gives for this cid.</summary>
         public string Song;
     }

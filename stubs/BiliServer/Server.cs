@@ -37,6 +37,10 @@ namespace BiliServer
             Route(@"^/x/view$", View);
             Route(@"^/video/av(\d+)/$", VideoPage);
             Route(@"^/ajax/member/GetInfo$", UpInfo);
+            Route(@"^/api/Video/PlayUrl$", PlayUrl);
+            Route(@"^/x/playurl/app$", AppPlayUrl);
+            Route(@"^/x/playurl/web$", WebPlayUrl);
+            Route(@"^/playurl/fallback$", FallbackPlayUrl);
         }
 
         private void Route(string pattern, Func<HttpListenerContext, Match, string> handler)

@@ -22,9 +22,7 @@ namespace BiliServer
         // view API: sign = MD5(query before &sign= + view secret)
         private string View(HttpListenerContext context, Match match)
         {
-            string query = context.Request.Url.Query.TrimStart('?');
-            int signAt = query.IndexOf("&sign=");
-            if (signAt < 0 || query.Substring(signAt + 6) != Md5(query.Substring(0, signAt) + Catalogue.ViewSecret))
+            if (SignedQuery(context, Catalogue.ViewSecret) == null)
             {
                 return Json(new { code = -3, error = "invalid sign" });
             }
