@@ -41,6 +41,12 @@ namespace BiliServer
             Route(@"^/x/playurl/app$", AppPlayUrl);
             Route(@"^/x/playurl/web$", WebPlayUrl);
             Route(@"^/playurl/fallback$", FallbackPlayUrl);
+            Route(@"^/x/passport-login/web/login$", SignIn);
+            Route(@"^/x/web-interface/nav$", Nav);
+            Route(@"^/x/member/web/account$", Account);
+            Route(@"^/x/v2/fav/folder$", FavFolders);
+            Route(@"^/x/v2/fav/video$", FavVideos);
+            Route(@"^/space/ajax/member/getSubmitVideos$", Uploads);
         }
 
         private void Route(string pattern, Func<HttpListenerContext, Match, string> handler)

@@ -63,9 +63,9 @@ namespace Dal.bi
             {
                 try
                 {
-                    string accountJson = Common.NewC.GET_HTTP("", Common.PublicConfig.BilibiliCookie, false);
+                    string accountJson = Common.NewC.GET_HTTP(Common.PublicConfig.HttpProt + "/x/member/web/account", Common.PublicConfig.BilibiliCookie, false);
                     Dictionary<string, object> dicAccountData = Common.JsonToDictionary.JSONToObject<Dictionary<string, object>>(accountJson);
-                    string json = Common.NewC.GET_HTTP(Common.PublicConfig.HttpProt + "", Common.PublicConfig.BilibiliCookie, false);
+                    string json = Common.NewC.GET_HTTP(Common.PublicConfig.HttpProt + "/x/web-interface/nav", Common.PublicConfig.BilibiliCookie, false);
                     Dictionary<string, object> dicUserData = Common.JsonToDictionary.JSONToObject<Dictionary<string, object>>(json);
                     dicUserData = dicUserData["data"] as Dictionary<string, object>;
                     if ((bool)dicUserData["code"])
@@ -93,6 +93,7 @@ namespace Dal.bi
                         };
                         Common.PublicConfig.BilibiliIsLogin = true;
                         IsLogin = true;
+                        Common.PublicVar.UserInfo = userInfo;
                         return userInfo;
                     }
                     if (retryCount++ > 3)
