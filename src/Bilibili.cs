@@ -777,7 +777,7 @@ namespace Dal
                 foreach (Dictionary<string, object> epModel in episodes)
                 {
                     if (epModel[GetString(4092)].ToString() != Av.ToString()) continue;
-                    return Convert.ToInt32(epModel[GetString(4106)]);
+                    return Convert.ToInt32(epModel[GetString(4144)]);
                 }
             }
             catch

@@ -47,6 +47,13 @@ namespace BiliServer
             Route(@"^/x/v2/fav/folder$", FavFolders);
             Route(@"^/x/v2/fav/video$", FavVideos);
             Route(@"^/space/ajax/member/getSubmitVideos$", Uploads);
+            Route(@"^/bangumi/play/ep(\d+)/$", EpisodePage);
+            Route(@"^/jsonp/seasoninfo/(\d+)\.ver$", SeasonJsonp);
+            Route(@"^/api/get_episode_list$", EpisodeList);
+            Route(@"^/bangumi/play/ss(\d+)/$", SeasonPage);
+            Route(@"^/bangumi/media/md(\d+)/$", MediaPage);
+            Route(@"^/api/media/info$", MediaApi);
+            Route(@"^/movie/(\d+)/$", MoviePage);
         }
 
         private void Route(string pattern, Func<HttpListenerContext, Match, string> handler)

@@ -77,7 +77,7 @@ namespace BiliServer
             string state = Json(new
             {
                 aid = video.Av,
-                mediaInfo = video.MediaId > 0 ? new { media_id = video.MediaId } : null,
+                mediaInfo = video.MediaId > 0 ? new { media_id = video.MediaId, season_type = 1 } : null,
                 videoData = new
                 {
                     aid = video.Av,
