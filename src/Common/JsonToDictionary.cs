@@ -18,7 +18,7 @@ namespace Common
         /// </summary>
         public static T JSONToObject<T>(string Json)
         {
-            if (typeof(T) == typeof(Dictionary<string, object>) || typeof(T) == typeof(object))
+            if (typeof(T) == typeof(Dictionary<string, object>))
             {
                 using (JsonDocument document = JsonDocument.Parse(Json))
                 {
