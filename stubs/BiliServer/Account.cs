@@ -18,7 +18,7 @@ namespace BiliServer
             Match session = Regex.Match(context.Request.Headers["Cookie"] ?? "", @"SESSDATA=([^;\s]+)");
             lock (Sessions)
             {
-                return session.Success && Sessions.TryGetValue(session.Groups[1].Value, out int mid) ? Catalogue.Users.FirstOrDefault(u => u.Mid == mid) : null;
+                return session.Success && Sessions.TryGetValue(session.Groups[1].Value, out int mid) ? FindUser(mid) : null;
             }
         }
 
@@ -68,7 +68,7 @@ namespace BiliServer
 
         private string FavFolders(HttpListenerContext context, Match match)
         {
-            User user = Catalogue.Users.FirstOrDefault(u => u.Mid == Int(context.Request.QueryString["vmid"]));
+            User user = FindUser(Int(context.Request.QueryString["vmid"]));
             if (user == null)
             {
                 return Json(new { code = -400, message = "请求错误" });
@@ -80,7 +80,7 @@ namespace BiliServer
         private string FavVideos(HttpListenerContext context, Match match)
         {
             var query = context.Request.QueryString;
-            User user = Catalogue.Users.FirstOrDefault(u => u.Mid == Int(query["vmid"]));
+            User user = FindUser(Int(query["vmid"]));
             Folder folder = user == null ? null : user.Folders.FirstOrDefault(f => f.Fid == Int(query["fid"]));
             if (folder == null)
             {

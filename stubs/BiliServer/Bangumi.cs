@@ -38,7 +38,7 @@ namespace BiliServer
         // the season JSONP: episodes with av_id, episode_id, index, index_title and cid (left out where the catalogue says)
         private string SeasonJsonp(HttpListenerContext context, Match match)
         {
-            Series series = Catalogue.Series.FirstOrDefault(s => s.SeasonId == Int(match.Groups[1].Value));
+            Series series = FindSeason(Int(match.Groups[1].Value));
             if (series == null || series.NoSeasonJson)
             {
                 return null;
@@ -59,7 +59,7 @@ namespace BiliServer
         // the episode list with cids
         private string EpisodeList(HttpListenerContext context, Match match)
         {
-            Series series = Catalogue.Series.FirstOrDefault(s => s.SeasonId == Int(context.Request.QueryString["season_id"]));
+            Series series = FindSeason(Int(context.Request.QueryString["season_id"]));
             if (series == null)
             {
                 return Json(new { code = -404, message = "啥都木有", result = new object[0] });
@@ -70,7 +70,7 @@ namespace BiliServer
         // the season page links to its media page
         private string SeasonPage(HttpListenerContext context, Match match)
         {
-            Series series = Catalogue.Series.FirstOrDefault(s => s.SeasonId == Int(match.Groups[1].Value));
+            Series series = FindSeason(Int(match.Groups[1].Value));
             return series == null ? null : "<html><body><a class=\"media-title\" href=\"//www.bilibili.com/bangumi/media/md" + series.MediaId + "/\">" + WebUtility.HtmlEncode(series.Title) + "</a></body></html>";
         }
 

@@ -160,12 +160,17 @@ namespace BiliServer
             return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text))).ToLower();
         }
 
-        private static NameValueCollection Form(HttpListenerContext context)
+        private static string Body(HttpListenerContext context)
         {
             using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
             {
-                return HttpUtility.ParseQueryString(reader.ReadToEnd());
+                return reader.ReadToEnd();
             }
+        }
+
+        private static NameValueCollection Form(HttpListenerContext context)
+        {
+            return HttpUtility.ParseQueryString(Body(context));
         }
 
         private static int Int(string text)
@@ -177,6 +182,16 @@ namespace BiliServer
         private Part FindPart(int cid)
         {
             return Catalogue.Videos.SelectMany(v => v.Parts).FirstOrDefault(p => p.Cid == cid);
+        }
+
+        private User FindUser(int mid)
+        {
+            return Catalogue.Users.FirstOrDefault(u => u.Mid == mid);
+        }
+
+        private Series FindSeason(int seasonId)
+        {
+            return Catalogue.Series.FirstOrDefault(s => s.SeasonId == seasonId);
         }
 
         private string MediaUrl(string name)
@@ -203,11 +218,7 @@ namespace BiliServer
         // app server: click record
         private string AddAction(HttpListenerContext context, Match match)
         {
-            string action;
-            using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-            {
-                action = reader.ReadToEnd();
-            }
+            string action = Body(context);
             lock (Actions)
             {
                 Actions.Add(action);

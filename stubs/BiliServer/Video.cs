@@ -15,7 +15,7 @@ namespace BiliServer
 
         private string Face(int mid)
         {
-            User user = Catalogue.Users.FirstOrDefault(u => u.Mid == mid);
+            User user = FindUser(mid);
             return user == null ? "" : user.Face;
         }
 
@@ -99,7 +99,7 @@ namespace BiliServer
         // uploader info (POST mid=)
         private string UpInfo(HttpListenerContext context, Match match)
         {
-            User user = Catalogue.Users.FirstOrDefault(u => u.Mid == Int(Form(context)["mid"]));
+            User user = FindUser(Int(Form(context)["mid"]));
             if (user == null)
             {
                 return Json(new { status = false, data = "用户不存在" });
