@@ -43,12 +43,12 @@ namespace BiliServer
             User user = SignedInUser(context);
             if (user == null)
             {
-                return Json(new { code = -101, message = "账号未登录", data = new { code = false } });
+                return Json(new { code = -101, message = "账号未登录", data = new { isLogin = false } });
             }
             return Json(new
             {
                 code = 0,
-                data = new { code = true, mid = user.Mid, uname = user.Name, face = user.Face, score = user.Score, level_info = new { current_level = user.Level, current_min = 0, current_exp = 0 } }
+                data = new { isLogin = true, mid = user.Mid, uname = user.Name, face = user.Face, score = user.Score, level_info = new { current_level = user.Level, current_min = 0, current_exp = 0 } }
             });
         }
 

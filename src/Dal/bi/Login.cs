@@ -68,7 +68,7 @@ namespace Dal.bi
                     string json = Common.NewC.GET_HTTP(Common.PublicConfig.HttpProt + "/x/web-interface/nav", Common.PublicConfig.BilibiliCookie, false);
                     Dictionary<string, object> dicUserData = Common.JsonToDictionary.JSONToObject<Dictionary<string, object>>(json);
                     dicUserData = dicUserData["data"] as Dictionary<string, object>;
-                    if ((bool)dicUserData["code"])
+                    if ((bool)dicUserData["isLogin"])
                     {
                         dicAccountData = dicAccountData["data"] as Dictionary<string, object>;
                         Dictionary<string, object> dicLevelInfo = dicUserData["level_info"] as Dictionary<string, object>;
