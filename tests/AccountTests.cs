@@ -90,6 +90,7 @@ namespace BackEnd.Tests
             Assert.Equal("1", folders["1"]["cur_count"]);
             Assert.Equal(31, videos.Count);
             Assert.Contains(videos.Values, v => v["title"] == "收藏29");
+            Assert.Null(Bilibili.GetFolderVideo(folders, "3"));
         }
 
         [Fact]
