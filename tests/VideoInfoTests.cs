@@ -82,6 +82,13 @@ namespace BackEnd.Tests
             Assert.Equal("77", info.Mid);
             Assert.Equal("签名", info.UpSign);
             Assert.Equal(1500000000, info.BilibiliTime);
+
+            AddVideo(2006, "oldPage");
+            BiliVideo old = Bilibili.GetVideoInfo(2006);
+            Assert.Equal("测试视频2006", old.Title);
+            Assert.Equal(2, old.DownLoadData.Count);
+            Assert.Equal(20062, old.DownLoadData[1].Cid);
+            Assert.Equal("2、第二集", old.DownLoadData[1].PName);
         }
 
         [Fact]

@@ -47,7 +47,7 @@ namespace BiliServer
         public string Sort = "";
         public string SubSort = "";
         public long Time;
-        /// <summary>"" normal; "refused": the view API refuses it; "needLogin": its page asks for a sign-in; "moved": it moved to MovedTo.</summary>
+        /// <summary>"" normal; "refused": the view API refuses it; "needLogin": its page asks for a sign-in; "oldPage": refused, and its page lists the parts without the initial state; "moved": it moved to MovedTo.</summary>
         public string State = "";
         public int MovedTo;
         /// <summary>Media id of the series this video belongs to (0: none).</summary>

@@ -34,6 +34,7 @@ namespace BiliServer
             switch (video.State)
             {
                 case "refused":
+                case "oldPage":
                     return Json(new { code = -403, error = "no perm" });
                 case "needLogin":
                     return Json(new { code = -403, error = "need login" });
@@ -59,6 +60,7 @@ namespace BiliServer
         }
 
         // the video page: HTML with the meta tags, the category breadcrumb and window.__INITIAL_STATE__
+        // (an "oldPage" video: the part list as <li> items instead)
         private string VideoPage(HttpListenerContext context, Match match)
         {
             Video video = FindVideo(Int(match.Groups[1].Value));
@@ -88,12 +90,15 @@ namespace BiliServer
                     pages = video.Parts.Select(p => new { cid = p.Cid, page = p.Page, part = p.Name })
                 }
             }).Replace("/", "\\u002F");
+            string pages = video.State == "oldPage"
+                ? string.Concat(video.Parts.Select(p => "<li page='" + p.Page + "' title='" + WebUtility.HtmlEncode(p.Name) + "' cid='" + p.Cid + "'>"))
+                : "<script>window.__INITIAL_STATE__=" + state + ";(function(){var s=document.scripts;}());</script>";
             return "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>" + WebUtility.HtmlEncode(video.Title) + "_哔哩哔哩 (゜-゜)つロ 干杯~-bilibili</title>\n"
                 + "<meta name=\"description\" content=\"" + WebUtility.HtmlEncode(video.Description) + "\"/>\n"
                 + "<meta name=\"keywords\" content=\"" + WebUtility.HtmlEncode(video.Title + "," + video.Sort + "," + video.SubSort) + "\"><meta name=\"author\" content=\"" + WebUtility.HtmlEncode(video.Up) + "\"/>\n"
                 + "</head><body><div class=\"crumbs\"><a class=\"crumb\" href=\"/\">主页</a> &gt; <a class=\"crumb\" href=\"/v/\">" + video.Sort + "</a> &gt; <a class=\"crumb\" href=\"/v/sub/\">" + video.SubSort + "</a></div>\n"
                 + "<div class=\"up-info\"><a class=\"up-name\">" + WebUtility.HtmlEncode(video.Up) + "</a><div class=\"desc\" title=\"" + WebUtility.HtmlEncode(video.UpSign) + "\" data-v></div></div>\n"
-                + "<script>window.__INITIAL_STATE__=" + state + ";(function(){var s=document.scripts;}());</script></body></html>";
+                + pages + "</body></html>";
         }
 
         // uploader info (POST mid=)

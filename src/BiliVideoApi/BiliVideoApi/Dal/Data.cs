@@ -341,7 +341,7 @@ namespace Dal
             {
                 HtmlInitialState = JsonToDictionary.JSONToObject<BiliHtmlInitialState>(JsonData);
             }
-            if (HtmlInitialState.VideoData != null)
+            if (HtmlInitialState != null && HtmlInitialState.VideoData != null)
             {
                 foreach (BiliHtmlInitialState.BiliHtmlInitialState_VideoData_PagesItem Item in HtmlInitialState.VideoData.Pages)
                 {
@@ -360,20 +360,23 @@ namespace Dal
             }
             else
             {
-                Dictionary<string, object> rgDict = JsonToDictionary.JSONToObject<Dictionary<string, object>>(JsonData);
-                ArrayList arrKey = rgDict[GetResourceString(8014)] as ArrayList;
-                foreach (Dictionary<string, object> Item in arrKey)
+                if (HtmlInitialState != null)
                 {
-                    Temp.Add(new BiliPInfo()
+                    Dictionary<string, object> rgDict = JsonToDictionary.JSONToObject<Dictionary<string, object>>(JsonData);
+                    ArrayList arrKey = rgDict[GetResourceString(8014)] as ArrayList;
+                    foreach (Dictionary<string, object> Item in arrKey)
                     {
-                        Av = ((BiliVideo)VideoInfo).Av,
+                        Temp.Add(new BiliPInfo()
+                        {
+                            Av = ((BiliVideo)VideoInfo).Av,
 
-                        Cid = Convert.ToInt32(Item[GetResourceString(4144)]),
-                        PName = Item[GetResourceString(8030)] + GetResourceString(7998) + Item[GetResourceString(974)],
-                        Name = ((BiliVideo)VideoInfo).Title,
-                        Provinces = NewC.GetProvinces(((BiliVideo)VideoInfo).Title),
-                        P = Convert.ToInt32(Item[GetResourceString(8030)])
-                    });
+                            Cid = Convert.ToInt32(Item[GetResourceString(4144)]),
+                            PName = Item[GetResourceString(8030)] + GetResourceString(7998) + Item[GetResourceString(974)],
+                            Name = ((BiliVideo)VideoInfo).Title,
+                            Provinces = NewC.GetProvinces(((BiliVideo)VideoInfo).Title),
+                            P = Convert.ToInt32(Item[GetResourceString(8030)])
+                        });
+                    }
                 }
 
                 MatchCollection BmdMatch = Regex.Matches((string)Html, GetResourceString(8042));
