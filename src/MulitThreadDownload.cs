@@ -315,11 +315,13 @@ namespace Dal {
                             while (this.stopTime > 350 * 1024) {
                                 Thread.Sleep(100);
                             }
-                            this.allDownloadSize += readSize;
-                            downloaded += readSize;
                             try {
                                 fs.Write(buff, 0, readSize);
-                            } catch {}
+                            } catch {
+                                return;
+                            }
+                            this.allDownloadSize += readSize;
+                            downloaded += readSize;
                             readSize = stream.Read(buff, 0, size);
                         }
                     };
