@@ -252,7 +252,7 @@ namespace Dal {
                     return;
                 }
                 long etime = eachDowload - remain + cutOut + indexs[0] - 1;
-                if (etime > indexs[1]) {
+                if (etime >= indexs[1] - 1) {
                     etime = indexs[1];
                 }
                 long[] range = new long[]{eachDowload - remain + indexs[0], etime};

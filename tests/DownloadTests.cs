@@ -74,7 +74,7 @@ namespace BackEnd.Tests
         [Fact]
         public void MulitThreadDownloadSavesThePartWithFourThreads()
         {
-            byte[] data = StandIn.AddMedia("3004.flv", 300001);
+            byte[] data = StandIn.AddMedia("3004.flv", 251657); // each thread but the last holds 3 chunks and one byte
             StandIn.Catalogue.Videos.Add(new Video { Av = 3004, Parts = { new Part { Cid = 30041, Page = 1, Media = { "3004.flv" } } } });
             PublicConfig.DLength = 0.02;
             string savePath = Path.Combine(StandIn.Folder, "out", "3004.flv");
