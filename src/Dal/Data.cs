@@ -7,7 +7,6 @@ namespace Dal
     using System.Drawing.Imaging;
     using System.Net;
     using System.Net.Security;
-    using System.Runtime.CompilerServices;
     using System.Security.Cryptography.X509Certificates;
     using System.Text;
     using System.Text.RegularExpressions;
@@ -33,7 +32,6 @@ namespace Dal
         /// <param name="Av">Av号</param>
         /// <param name="ApiData">Api数据</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static BiliVideo ParseData(string HtmlCode, int Av, bool ApiData = false)
         {
             BiliVideo VideoInfo = new BiliVideo();
@@ -44,7 +42,7 @@ namespace Dal
             if (ApiData)
             {
                 VideoInfo.DownLoadData = new List<BiliPInfo>();
-                BiliVideoView S = JsonToDictionary.JSONToObject<BiliVideoView>(HtmlCode);
+                BiliVideoView View = JsonToDictionary.JSONToObject<BiliVideoView>(HtmlCode);
 
                 if (HtmlCode.Contains(GetResourceString(5960)))
                 {
@@ -58,7 +56,7 @@ namespace Dal
                     return VideoInfo;
                 }
 
-                VideoInfo.Title = HttpUtility.HtmlDecode(S.Title);
+                VideoInfo.Title = HttpUtility.HtmlDecode(View.Title);
                 VideoInfo.Title = NewC.FormatFileName(VideoInfo.Title);
                 VideoInfo.Title = Regex.Replace(VideoInfo.Title, GetResourceString(6236), "");
                 try
@@ -66,16 +64,16 @@ namespace Dal
                     VideoInfo.Title = HttpUtility.HtmlDecode(VideoInfo.Title);
                 }
                 catch { }
-                VideoInfo.Description = HttpUtility.HtmlDecode(S.Description);
+                VideoInfo.Description = HttpUtility.HtmlDecode(View.Description);
                 VideoInfo.Description = Regex.Replace(VideoInfo.Description, GetResourceString(6236), "");
-                VideoInfo.Up = HttpUtility.HtmlDecode(S.Author);
-                VideoInfo.UpImage = S.Face;
+                VideoInfo.Up = HttpUtility.HtmlDecode(View.Author);
+                VideoInfo.UpImage = View.Face;
                 VideoInfo.AddTime = NewC.ConvertDateTimeInt(DateTime.Now);
                 VideoInfo.LastUpdateTime = NewC.ConvertDateTimeInt(DateTime.Now);
-                VideoInfo.Img = S.Pic.ToString();
-                VideoInfo.SubSort = S.TypeName;
+                VideoInfo.Img = View.Pic.ToString();
+                VideoInfo.SubSort = View.TypeName;
                 VideoInfo.Sort = GetSort(VideoInfo.SubSort);
-                VideoInfo.DownLoadData = GetViewPages(S, VideoInfo);
+                VideoInfo.DownLoadData = GetViewPages(View, VideoInfo);
                 return VideoInfo;
             }
 
@@ -197,13 +195,10 @@ namespace Dal
         /// 获取UP主头像
         /// </summary>
         /// <param name="VideoInfo"></param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void GetUpImage(ref BiliVideo VideoInfo)
         {
             try
             {
-                string Response;
-
                 WebClient wc = new WebClient
                 {
                     Encoding = Encoding.UTF8
@@ -213,12 +208,10 @@ namespace Dal
                 wc.Headers.Set(GetResourceString(8852), GetResourceString(8880));
                 wc.Headers.Set(GetResourceString(8980), GetResourceString(8998));
 
-                Response = wc.UploadString(Common.PublicConfig.HttpProt + GetResourceString(9068), GetResourceString(9154), GetResourceString(9166) + VideoInfo.Mid);
+                string Response = wc.UploadString(Common.PublicConfig.HttpProt + GetResourceString(9068), GetResourceString(9154), GetResourceString(9166) + VideoInfo.Mid);
 
-                {
-                    BiliUpInfo BiliUpInfo = JsonToDictionary.JSONToObject<BiliUpInfo>(Response);
-                    VideoInfo.UpImage = BiliUpInfo.Data.Face;
-                }
+                BiliUpInfo UpInfo = JsonToDictionary.JSONToObject<BiliUpInfo>(Response);
+                VideoInfo.UpImage = UpInfo.Data.Face;
             }
             catch
             {
@@ -235,7 +228,6 @@ namespace Dal
         /// <param name="VideoInfo">BiliVideo</param>
         /// <param name="Temp">剧集列表</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int FormatCID(int Cid, BiliVideo VideoInfo, Dictionary<string, object> Temp)
         {
             int CidKey = Cid;
@@ -260,7 +252,6 @@ namespace Dal
 
 
         #region 辅组方法
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string GetResourceString(int Id)
         {
             return StringResources.Strings.Get(Id);
@@ -292,7 +283,6 @@ namespace Dal
         /// </summary>
         /// <param name="SubSort">子分类</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetSort(string SubSort)
         {
             for (int i = 0; i < SortKeys.Length; i++)
@@ -309,33 +299,31 @@ namespace Dal
         }
         #endregion
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static List<BiliPInfo> GetViewPages(object View, object VideoInfo)
+        private static List<BiliPInfo> GetViewPages(BiliVideoView View, BiliVideo VideoInfo)
         {
-            List<BiliPInfo> Temp = new List<BiliPInfo>();
-            foreach (KeyValuePair<string, BiliVideoView.BiliVideoView_ListItem> L in ((BiliVideoView)View).List)
+            List<BiliPInfo> Pages = new List<BiliPInfo>();
+            foreach (KeyValuePair<string, BiliVideoView.BiliVideoView_ListItem> L in View.List)
             {
                 BiliVideoView.BiliVideoView_ListItem Item = L.Value;
-                Temp.Add(new BiliPInfo()
+                Pages.Add(new BiliPInfo()
                 {
-                    Av = ((BiliVideo)VideoInfo).Av,
+                    Av = VideoInfo.Av,
                     Cid = Convert.ToInt32(Item.CID),
                     PName = Item.Page + GetResourceString(7998) + Item.Part,
-                    Name = ((BiliVideo)VideoInfo).Title,
-                    Provinces = NewC.GetProvinces(((BiliVideo)VideoInfo).Title),
+                    Name = VideoInfo.Title,
+                    Provinces = NewC.GetProvinces(VideoInfo.Title),
                     P = Item.Page
                 });
             }
-            return Temp;
+            return Pages;
         }
 
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static List<BiliPInfo> GetPageInfo(object Html, object VideoInfo)
+        private static List<BiliPInfo> GetPageInfo(string Html, BiliVideo VideoInfo)
         {
-            List<BiliPInfo> Temp = new List<BiliPInfo>();
-            string JsonData = Common.NewC.GetString((string)Html, GetResourceString(864), GetResourceString(8004), false, 0) + GetResourceString(926);
+            List<BiliPInfo> Pages = new List<BiliPInfo>();
+            string JsonData = Common.NewC.GetString(Html, GetResourceString(864), GetResourceString(8004), false, 0) + GetResourceString(926);
             BiliHtmlInitialState HtmlInitialState = null;
             if (JsonData != GetResourceString(926))
             {
@@ -345,120 +333,119 @@ namespace Dal
             {
                 foreach (BiliHtmlInitialState.BiliHtmlInitialState_VideoData_PagesItem Item in HtmlInitialState.VideoData.Pages)
                 {
-                    Temp.Add(new BiliPInfo()
+                    Pages.Add(new BiliPInfo()
                     {
-                        Av = ((BiliVideo)VideoInfo).Av,
+                        Av = VideoInfo.Av,
 
                         Cid = Convert.ToInt32(Item.CID),
-                        PName = Item.Page + GetResourceString(7998) + Item.Part.ToString(),
-                        Name = ((BiliVideo)VideoInfo).Title,
-                        Provinces = NewC.GetProvinces(((BiliVideo)VideoInfo).Title),
+                        PName = Item.Page + GetResourceString(7998) + Item.Part,
+                        Name = VideoInfo.Title,
+                        Provinces = NewC.GetProvinces(VideoInfo.Title),
                         P = Item.Page
                     });
                 }
-                return Temp;
+                return Pages;
             }
             else
             {
                 if (HtmlInitialState != null)
                 {
                     Dictionary<string, object> rgDict = JsonToDictionary.JSONToObject<Dictionary<string, object>>(JsonData);
-                    ArrayList arrKey = rgDict[GetResourceString(8014)] as ArrayList;
-                    foreach (Dictionary<string, object> Item in arrKey)
+                    ArrayList EpList = rgDict[GetResourceString(8014)] as ArrayList;
+                    foreach (Dictionary<string, object> Item in EpList)
                     {
-                        Temp.Add(new BiliPInfo()
+                        Pages.Add(new BiliPInfo()
                         {
-                            Av = ((BiliVideo)VideoInfo).Av,
+                            Av = VideoInfo.Av,
 
                             Cid = Convert.ToInt32(Item[GetResourceString(4144)]),
                             PName = Item[GetResourceString(8030)] + GetResourceString(7998) + Item[GetResourceString(974)],
-                            Name = ((BiliVideo)VideoInfo).Title,
-                            Provinces = NewC.GetProvinces(((BiliVideo)VideoInfo).Title),
+                            Name = VideoInfo.Title,
+                            Provinces = NewC.GetProvinces(VideoInfo.Title),
                             P = Convert.ToInt32(Item[GetResourceString(8030)])
                         });
                     }
                 }
 
-                MatchCollection BmdMatch = Regex.Matches((string)Html, GetResourceString(8042));
+                MatchCollection BmdMatch = Regex.Matches(Html, GetResourceString(8042));
 
                 if (BmdMatch.Count > 0)
                 {
-                    int IntTemp = 1;
+                    int PageIndex = 1;
                     foreach (Match OMatch in BmdMatch)
                     {
-                        Temp.Add(new BiliPInfo()
+                        Pages.Add(new BiliPInfo()
                         {
-                            Av = ((BiliVideo)VideoInfo).Av,
+                            Av = VideoInfo.Av,
 
                             Cid = Convert.ToInt32(OMatch.Groups[2].Value),
                             PName = HttpUtility.HtmlDecode(OMatch.Groups[1].Value),
-                            Name = ((BiliVideo)VideoInfo).Title,
-                            Provinces = NewC.GetProvinces(((BiliVideo)VideoInfo).Title),
-                            P = IntTemp++
+                            Name = VideoInfo.Title,
+                            Provinces = NewC.GetProvinces(VideoInfo.Title),
+                            P = PageIndex++
 
                         });
                     }
-                    return Temp;
+                    return Pages;
                 }
 
-                BmdMatch = Regex.Matches((string)Html, GetResourceString(8188));
+                BmdMatch = Regex.Matches(Html, GetResourceString(8188));
 
                 if (BmdMatch.Count > 0)
                 {
-                    int IntTemp = 1;
+                    int PageIndex = 1;
                     foreach (Match OMatch in BmdMatch)
                     {
-                        Temp.Add(new BiliPInfo()
+                        Pages.Add(new BiliPInfo()
                         {
-                            Av = ((BiliVideo)VideoInfo).Av,
+                            Av = VideoInfo.Av,
                             Cid = Convert.ToInt32(OMatch.Groups[3].Value),
-                            PName = HttpUtility.HtmlDecode(string.Format(GetResourceString(1028), IntTemp, NewC.ToGB2312(OMatch.Groups[2].Value))),
-                            Name = ((BiliVideo)VideoInfo).Title,
-                            Provinces = NewC.GetProvinces(((BiliVideo)VideoInfo).Title),
-                            P = IntTemp++
+                            PName = HttpUtility.HtmlDecode(string.Format(GetResourceString(1028), PageIndex, NewC.ToGB2312(OMatch.Groups[2].Value))),
+                            Name = VideoInfo.Title,
+                            Provinces = NewC.GetProvinces(VideoInfo.Title),
+                            P = PageIndex++
                         });
                     }
-                    return Temp;
+                    return Pages;
                 }
 
-                BmdMatch = Regex.Matches((string)Html, GetResourceString(8278));
+                BmdMatch = Regex.Matches(Html, GetResourceString(8278));
 
                 if (BmdMatch.Count == 0)
                 {
-                    Temp.Add(new BiliPInfo()
+                    Pages.Add(new BiliPInfo()
                     {
-                        Av = ((BiliVideo)VideoInfo).Av,
-                        Cid = GetCid(Html, ((BiliVideo)VideoInfo).Av, out string PName1),
-                        PName = PName1 == "" ? "" : PName1,
-                        Name = ((BiliVideo)VideoInfo).Title,
-                        Provinces = NewC.GetProvinces(((BiliVideo)VideoInfo).Title),
+                        Av = VideoInfo.Av,
+                        Cid = GetCid(Html, VideoInfo.Av, out string PName1),
+                        PName = PName1,
+                        Name = VideoInfo.Title,
+                        Provinces = NewC.GetProvinces(VideoInfo.Title),
                         P = 1
                     });
                 }
                 else
                 {
-                    int IntTemp = 1;
+                    int PageIndex = 1;
                     foreach (Match OMatch in BmdMatch)
                     {
-                        int Key = GetCid(GetResourceString(8354) + OMatch.Groups[1].Value.ToString(), ((BiliVideo)VideoInfo).Av, out string PName);
-                        Temp.Add(new BiliPInfo()
+                        int Key = GetCid(GetResourceString(8354) + OMatch.Groups[1].Value, VideoInfo.Av, out string PName);
+                        Pages.Add(new BiliPInfo()
                         {
-                            Av = ((BiliVideo)VideoInfo).Av,
+                            Av = VideoInfo.Av,
                             Cid = Key,
-                            PName = PName == "" ? NewC.ToGB2312(OMatch.Groups[2].Value.ToString()) : PName,
-                            Name = ((BiliVideo)VideoInfo).Title,
-                            Provinces = NewC.GetProvinces(((BiliVideo)VideoInfo).Title),
-                            P = IntTemp++
+                            PName = PName == "" ? NewC.ToGB2312(OMatch.Groups[2].Value) : PName,
+                            Name = VideoInfo.Title,
+                            Provinces = NewC.GetProvinces(VideoInfo.Title),
+                            P = PageIndex++
                         });
                     }
                 }
-                return Temp;
+                return Pages;
             }
 
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetCid(object Html, int Av, out string PName)
+        private static int GetCid(string Html, int Av, out string PName)
         {
             int Key = 0;
 
@@ -468,18 +455,18 @@ namespace Dal
             {
                 try
                 {
-                    Key = Convert.ToInt32(Common.NewC.GetString((string)Html, GetResourceString(8404), "", false, 0));
+                    Key = Convert.ToInt32(Common.NewC.GetString(Html, GetResourceString(8404), "", false, 0));
                 }
                 catch { }
                 if (Key > 0) return Key;
 
-                if (((string)Html).StartsWith(GetResourceString(8418)))
+                if (Html.StartsWith(GetResourceString(8418)))
                 {
-                    Html = Common.NewC.GET_HTTP((string)Html, Common.PublicConfig.BilibiliCookie, false);
+                    Html = Common.NewC.GET_HTTP(Html, Common.PublicConfig.BilibiliCookie, false);
                 }
-                int.TryParse(Common.NewC.GetString(((string)Html).ToLower(), GetResourceString(8430), GetResourceString(1840), false, 0), out Key);
-                if (Key == 0) int.TryParse(Common.NewC.GetString(((string)Html).ToLower(), GetResourceString(8442), GetResourceString(1322), false, 0), out Key);
-                if (Key == 0) int.TryParse(Common.NewC.GetString(((string)Html).ToLower(), GetResourceString(8458), GetResourceString(4244), false, 0), out Key);
+                int.TryParse(Common.NewC.GetString(Html.ToLower(), GetResourceString(8430), GetResourceString(1840), false, 0), out Key);
+                if (Key == 0) int.TryParse(Common.NewC.GetString(Html.ToLower(), GetResourceString(8442), GetResourceString(1322), false, 0), out Key);
+                if (Key == 0) int.TryParse(Common.NewC.GetString(Html.ToLower(), GetResourceString(8458), GetResourceString(4244), false, 0), out Key);
 
                 if (Key == 0)
                 {
@@ -489,8 +476,7 @@ namespace Dal
                     {
 
                         string R = Common.NewC.GetString(HtmlCode, GetResourceString(8546), "", false, 0);
-                        string Ret;
-                        Ret = Common.NewC.GET_HTTP(Common.PublicConfig.HttpProt + GetResourceString(8552) + R + GetResourceString(8636), "", false);
+                        string Ret = Common.NewC.GET_HTTP(Common.PublicConfig.HttpProt + GetResourceString(8552) + R + GetResourceString(8636), "", false);
                         Dictionary<string, object> RetDict = JsonToDictionary.JSONToObject<Dictionary<string, object>>(Ret);
                         PName = ((Dictionary<string, object>)((Dictionary<string, object>)RetDict[GetResourceString(3796)])[GetResourceString(8650)])[GetResourceString(8682)].ToString();
                         PName = HttpUtility.HtmlDecode(PName);
