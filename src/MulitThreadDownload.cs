@@ -31,12 +31,11 @@ namespace Dal {
         List<Thread> Threads = new List<Thread>();
         List<string> Urls=new List<string>();
         readonly int MaxThNum = PublicConfig.MaxDownThreadNum;
-        int ErrNum = 0;
+        int FinishedThreadNum = 0;
         object lockObj = new object();
         long stopTime = 0;
         List<FileStream> fss = new List<FileStream>();
         public float Progress{
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get{
                 if(allDownloadSize==0){
                     return 0;
@@ -47,7 +46,6 @@ namespace Dal {
                 return (float)allDownloadSize/(float)fileSize*100;
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public MulitThreadDownload(string _savePath,JJDownInfo DInfo,int _partIndex=0){
             this.dInfo = DInfo;
             this.savePath = _savePath;
@@ -55,13 +53,11 @@ namespace Dal {
             this.partIndex = _partIndex;
             System.Net.ServicePointManager.DefaultConnectionLimit = 1024;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Log(string o){
             try{
                 File.AppendAllText(logPath, DateTime.Now.ToString("[yy-M-d H:m:s] ")+o+"\r\n");
             }catch{}
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Start(){
             Log("Start" + savePath);
             Thread th = new Thread(DateScanDownloadSize);
@@ -71,7 +67,6 @@ namespace Dal {
             th2.IsBackground = true;
             th2.Start();
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Stop() {
             try {
                 for (int i = 0; i < fss.Count; i++) {
@@ -90,7 +85,6 @@ namespace Dal {
                 isExit = true;
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void SetAllowUnsafeHeaderParsing20(object target, object name, object value) {
             PropertyInfo pInfo = typeof(WebHeaderCollection).GetProperty("InnerCollection", BindingFlags.Instance | BindingFlags.NonPublic);
             if (pInfo != null) {
@@ -98,7 +92,6 @@ namespace Dal {
                 InnerCollection[(string)name] = (string)value;
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void DateScanDownloadSize(){
             while(!PublicVar.IsExit){
                 try{
@@ -108,7 +101,6 @@ namespace Dal {
                 }catch{}
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ScanDownloadSize(){
             fileSize = 0;
             Urls = GetUrls();
@@ -143,7 +135,7 @@ namespace Dal {
                 return;
             }
             Log(string.Format("MaxThNum={0}", MaxThNum));
-            string tempPath = (string)NewC.GetTempFilePath(dInfo.Pinfo);
+            string tempPath = NewC.GetTempFilePath(dInfo.Pinfo);
             long eachSize = fileSize/MaxThNum;
             long endSize = fileSize%MaxThNum;
             for(int i=0;i<MaxThNum;i++){
@@ -165,7 +157,6 @@ namespace Dal {
                 Thread.Sleep(1000);
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void FilterURL(List<string> tempUrl,List<string> downUrls){
             foreach (string v in tempUrl){
                 try {
@@ -186,7 +177,6 @@ namespace Dal {
                 } catch{}
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private List<string> GetUrls(){
             try {
                 int i=0;
@@ -238,7 +228,6 @@ namespace Dal {
                 return this.Urls;
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void BeginDownload(object o){
             String fileName=(o as object[])[0] as string;
             long[] indexs = (o as object[])[1] as long[];
@@ -273,7 +262,6 @@ namespace Dal {
             NormalMerge(fileName, partFiles);
             ThreadFinished();
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool DownloadRange(List<string> urls, string fileName, long[] range) {
             try {
                 long downloaded = 0;
@@ -350,13 +338,11 @@ namespace Dal {
             }
             return false;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ThreadFinished(){
             Log("线程下载完成");
-            object lockObj22 = lockObj;
-            lock (lockObj22) {
-                this.ErrNum++;
-                if (this.ErrNum == MaxThNum) {
+            lock (lockObj) {
+                this.FinishedThreadNum++;
+                if (this.FinishedThreadNum == MaxThNum) {
                     NormalMerge(savePath, tmpPaths);
                     this.isComplete = true;
                     this.isExit = true;
@@ -364,7 +350,6 @@ namespace Dal {
                 }
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void NormalMerge(string path, List<string> paths) {
             NewC.CheckDownloadDir(path);
             FileInfo fi = new FileInfo(path);
