@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Runtime.CompilerServices;
 using System.Web;
 using Mode;
 using Common;
@@ -11,13 +10,31 @@ namespace Dal
 {
     public static class Mp3Gateway
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static ReturnData GetMp3Url(int Cid)
         {
-            try { string key = ""; string url = ""; string json = ""; Dictionary<string, object> result; long time = NewC.ConvertDateTimeInt(DateTime.Now); key = NewC.Get_MD5(String.Format("{0}{1}{2}{3}", PublicConfig.AppID, Cid, time, PublicConfig.SK), false); url = String.Format("{0}/api/Song/?cid={2}&appid={1}&time={3}&key={4}", PublicConfig.HttpProt, PublicConfig.AppID, Cid, time, key); json = NewC.GET_HTTP(url, "", false); result = JsonToDictionary.JSONToObject<Dictionary<string, object>>(json); ReturnData data = new ReturnData(); data.Code = Convert.ToInt32(result["Code"]); data.Msg = result["Msg"].ToString(); data.Data = result["Data"].ToString(); return data; } catch { ReturnData data = new ReturnData(); data.Code = 0; data.Msg = ""; data.Data = ""; return data; }
+            try
+            {
+                long time = NewC.ConvertDateTimeInt(DateTime.Now);
+                string key = NewC.Get_MD5(String.Format("{0}{1}{2}{3}", PublicConfig.AppID, Cid, time, PublicConfig.SK), false);
+                string url = String.Format("{0}/api/Song/?cid={2}&appid={1}&time={3}&key={4}", PublicConfig.HttpProt, PublicConfig.AppID, Cid, time, key);
+                string json = NewC.GET_HTTP(url, "", false);
+                Dictionary<string, object> result = JsonToDictionary.JSONToObject<Dictionary<string, object>>(json);
+                ReturnData data = new ReturnData();
+                data.Code = Convert.ToInt32(result["Code"]);
+                data.Msg = result["Msg"].ToString();
+                data.Data = result["Data"].ToString();
+                return data;
+            }
+            catch
+            {
+                ReturnData data = new ReturnData();
+                data.Code = 0;
+                data.Msg = "";
+                data.Data = "";
+                return data;
+            }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void analysisClick(int CID, int Type = 0)
         {
             Thread logThread = new Thread(new ParameterizedThreadStart((o) =>

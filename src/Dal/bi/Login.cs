@@ -48,7 +48,7 @@ namespace Dal.bi
             if (File.Exists(Common.PublicConfig.BilibiliCookieFilePath)) //如果文件存在，读取数据
             {
                 Common.PublicConfig.BilibiliCookie = Common.Aes.Decrypt_AES(File.ReadAllText(Common.PublicConfig.BilibiliCookieFilePath));
-                IsLogin = Common.PublicConfig.BilibiliCookie == string.Empty ? false : true;
+                IsLogin = Common.PublicConfig.BilibiliCookie != string.Empty;
             }
         }
 
