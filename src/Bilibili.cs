@@ -12,7 +12,7 @@ namespace Dal
 {
     public static class Bilibili
     {
-        private static readonly string[] KnownMarkers;
+        private static readonly string[] ErrorMarkers;
 
         /// <summary>
         ///     Av号与番剧CID缓存
@@ -23,7 +23,7 @@ namespace Dal
 
         static Bilibili()
         {
-            KnownMarkers = new[]
+            ErrorMarkers = new[]
             {
                 GetString(5862), GetString(5880), GetString(5904), GetString(5924),
                 GetString(5942), GetString(5960), GetString(5988), GetString(6006)
@@ -37,12 +37,11 @@ namespace Dal
             return StringResources.Strings.Get(id);
         }
 
-        private static bool HasKnownSuffix(string text)
+        private static bool HasErrorMarker(string text)
         {
-            string[] array = KnownMarkers;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < ErrorMarkers.Length; i++)
             {
-                if (text.Contains(array[i]))
+                if (text.Contains(ErrorMarkers[i]))
                 {
                     return true;
                 }
@@ -73,7 +72,7 @@ namespace Dal
                 }
                 catch { }
             }
-            if (json == "" || HasKnownSuffix(json))
+            if (json == "" || HasErrorMarker(json))
             {
                 IsApi = false;
                 json = Common.NewC.GET_HTTP(string.Format(GetString(418), Common.PublicConfig.HttpProt, Av),
@@ -89,13 +88,13 @@ namespace Dal
             }
             if (json.Contains(GetString(526)))
             {
-                var interValue = Common.NewC.GetString(json.ToLower(), GetString(574), GetString(616), false, 0);
-                int intERNAL;
-                if (!int.TryParse(interValue, out intERNAL))
+                var movedAvText = Common.NewC.GetString(json.ToLower(), GetString(574), GetString(616), false, 0);
+                int movedAv;
+                if (!int.TryParse(movedAvText, out movedAv))
                 {
                     throw new Exception(GetString(624));
                 }
-                Av = intERNAL;
+                Av = movedAv;
                 json = Common.NewC.GET_HTTP(string.Format(GetString(418), Common.PublicConfig.HttpProt, Av),
                     Common.PublicConfig.BilibiliCookie, false);
             }
@@ -112,13 +111,13 @@ namespace Dal
                         Common.PublicConfig.BilibiliCookie, false);
                     if (json.Contains(GetString(526)))
                     {
-                        var interValue = Common.NewC.GetString(json.ToLower(), GetString(574), GetString(616), false, 0);
-                        int intERNAL;
-                        if (!int.TryParse(interValue, out intERNAL))
+                        var movedAvText = Common.NewC.GetString(json.ToLower(), GetString(574), GetString(616), false, 0);
+                        int movedAv;
+                        if (!int.TryParse(movedAvText, out movedAv))
                         {
                             throw new Exception(GetString(624));
                         }
-                        Av = intERNAL;
+                        Av = movedAv;
                         json = Common.NewC.GET_HTTP(string.Format(GetString(418), Common.PublicConfig.HttpProt, Av),
                             Common.PublicConfig.BilibiliCookie, false);
                     }
@@ -133,11 +132,11 @@ namespace Dal
             try
             {
                 string REQUESTURL = string.Format(GetString(646), Common.PublicConfig.HttpProt, ID);
-                string URL = Common.NewC.GET_HTTP(REQUESTURL, Common.PublicConfig.BilibiliCookie, Common.PublicConfig.Debug);
-                URL = Common.NewC.GetString(URL, GetString(732), GetString(768), false, 0);
-                if (!string.IsNullOrEmpty(URL))
+                string html = Common.NewC.GET_HTTP(REQUESTURL, Common.PublicConfig.BilibiliCookie, Common.PublicConfig.Debug);
+                html = Common.NewC.GetString(html, GetString(732), GetString(768), false, 0);
+                if (!string.IsNullOrEmpty(html))
                 {
-                    return Convert.ToInt32(URL);
+                    return Convert.ToInt32(html);
                 }
             }
             catch
@@ -155,9 +154,9 @@ namespace Dal
                     ID = GetBangumiMediaIDForSSID(ID);
                 }
                 string REQUESTURL = string.Format(GetString(776), Common.PublicConfig.HttpProt, ID);
-                string URL = Common.NewC.GET_HTTP(REQUESTURL, Common.PublicConfig.BilibiliCookie, Common.PublicConfig.Debug);
-                URL = Common.NewC.GetString(URL, GetString(864), GetString(918), false, 0) + GetString(926);
-                Dictionary<string, object> jsonObjects = Common.JsonToDictionary.JSONToObject<Dictionary<string, object>>(URL);
+                string html = Common.NewC.GET_HTTP(REQUESTURL, Common.PublicConfig.BilibiliCookie, Common.PublicConfig.Debug);
+                html = Common.NewC.GetString(html, GetString(864), GetString(918), false, 0) + GetString(926);
+                Dictionary<string, object> jsonObjects = Common.JsonToDictionary.JSONToObject<Dictionary<string, object>>(html);
                 int index = 0;
                 int ep_index = 0;
                 foreach (object episode in (ArrayList)((Dictionary<string, object>)jsonObjects[GetString(932)])[GetString(954)])
@@ -430,7 +429,7 @@ namespace Dal
                 Mid = usermodel.Mid;
             }
             var apistring = string.Format(GetString(2178), Common.PublicConfig.HttpProt, Mid);
-            var FirstMediaId = string.Empty;
+            var MediaId = string.Empty;
             var reobj = Common.NewC.GET_HTTP(apistring, Common.PublicConfig.BilibiliCookie, false);
             var jsonobjs = Common.JsonToDictionary.JSONToObject<Dictionary<string, object>>(reobj);
             var dicretobj = new Dictionary<string, Dictionary<string, string>>();
@@ -444,14 +443,14 @@ namespace Dal
                 var itemIndex = Itemlist.Count;
                 foreach (Dictionary<string, object> item in Itemlist)
                 {
-                    FirstMediaId = item[GetString(2352)].ToString();
+                    MediaId = item[GetString(2352)].ToString();
                     var itemName = item[GetString(2362)].ToString();
                     var itemCount = item[GetString(2374)].ToString();
-                    var itemStarntId = item[GetString(2396)].ToString();
+                    var itemMaxCount = item[GetString(2396)].ToString();
                     var idic = new Dictionary<string, string>() {
-                        { GetString(2352), FirstMediaId },
+                        { GetString(2352), MediaId },
                         { GetString(2374), itemCount },
-                        { GetString(2396), itemStarntId },
+                        { GetString(2396), itemMaxCount },
                         { GetString(2362), itemName }
                     };
                     dicretobj.Add(itemIndex.ToString(), idic);
@@ -475,7 +474,7 @@ namespace Dal
             {
                 return null;
             }
-            var FirstMeidaId = FidArry[InputCode][GetString(2352)];
+            var MediaId = FidArry[InputCode][GetString(2352)];
             var pageCount = Convert.ToInt32(FidArry[InputCode][GetString(2374)]) / 30;
             if (Convert.ToInt32(FidArry[InputCode][GetString(2374)]) % 30 > 0)//进一法计算页数
             {
@@ -485,7 +484,7 @@ namespace Dal
             var dicretobj = new Dictionary<string, Dictionary<string, string>>();
             while (pageCount > 0)
             {
-                var apistring = string.Format(GetString(2418), new object[] { Common.PublicConfig.HttpProt, FidArry[GetString(2300)][GetString(2312)], FirstMeidaId, pageCount });
+                var apistring = string.Format(GetString(2418), new object[] { Common.PublicConfig.HttpProt, FidArry[GetString(2300)][GetString(2312)], MediaId, pageCount });
                 var reobj = Common.NewC.GET_HTTP(apistring, Common.PublicConfig.BilibiliCookie, false);
                 var jsonobjs = Common.JsonToDictionary.JSONToObject<Dictionary<string, object>>(reobj);
                 if (jsonobjs[GetString(2322)].ToString() == GetString(2334))
@@ -829,8 +828,8 @@ namespace Dal
             int result;
             try
             {
-                var url = Common.NewC.GET_HTTP(string.Format(GetString(4154), Common.PublicConfig.HttpProt, MovieID), "", false);
-                result = Convert.ToInt32(Common.NewC.GetString(url, GetString(4230), GetString(4244), false, 0));
+                var html = Common.NewC.GET_HTTP(string.Format(GetString(4154), Common.PublicConfig.HttpProt, MovieID), "", false);
+                result = Convert.ToInt32(Common.NewC.GetString(html, GetString(4230), GetString(4244), false, 0));
             }
             catch
             {
@@ -923,9 +922,9 @@ namespace Dal
             {
                 sb.Append(kvp.Key + GetString(4462) + kvp.Value + GetString(1840));
             }
-            var qstu = sb.ToString().Substring(0, sb.Length - 1);
-            var sign = ComputeMd5Text(Encoding.UTF8.GetBytes(qstu + Common.NewC.Decrypt(encryptedSecret, GetString(4468)))).ToLower();
-            return Common.PublicConfig.HttpProt + GetString(5198) + qstu + GetString(4570) + sign;
+            var query = sb.ToString().Substring(0, sb.Length - 1);
+            var sign = ComputeMd5Text(Encoding.UTF8.GetBytes(query + Common.NewC.Decrypt(encryptedSecret, GetString(4468)))).ToLower();
+            return Common.PublicConfig.HttpProt + GetString(5198) + query + GetString(4570) + sign;
         }
 
         /// <summary> 获取视频下载链接 - 备用请求URL</summary>
@@ -961,9 +960,9 @@ namespace Dal
             {
                 sb.Append(k.Key + GetString(4462) + k.Value + GetString(1840));
             }
-            var qstu = sb.ToString().Substring(0, sb.Length - 1);
-            var sign = ComputeMd5Text(Encoding.UTF8.GetBytes(qstu + appSecret)).ToLower();
-            return Common.PublicConfig.HttpProt + GetString(4790) + qstu + GetString(4570) + sign;
+            var query = sb.ToString().Substring(0, sb.Length - 1);
+            var sign = ComputeMd5Text(Encoding.UTF8.GetBytes(query + appSecret)).ToLower();
+            return Common.PublicConfig.HttpProt + GetString(4790) + query + GetString(4570) + sign;
         }
 
         /// <summary> 获取视频下载链接 - 网页请求URL</summary>
@@ -999,9 +998,9 @@ namespace Dal
             {
                 sb.Append(k.Key + GetString(4462) + k.Value + GetString(1840));
             }
-            var qstu = sb.ToString().Substring(0, sb.Length - 1);
-            var sign = ComputeMd5Text(Encoding.UTF8.GetBytes(qstu + appSecret)).ToLower();
-            return Common.PublicConfig.HttpProt + GetString(5296) + qstu + GetString(4570) + sign;
+            var query = sb.ToString().Substring(0, sb.Length - 1);
+            var sign = ComputeMd5Text(Encoding.UTF8.GetBytes(query + appSecret)).ToLower();
+            return Common.PublicConfig.HttpProt + GetString(5296) + query + GetString(4570) + sign;
         }
 
         /// <summary>
